@@ -1,0 +1,78 @@
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Omega;
+using PCLStorage;
+using Fingerprint = Plugin.Fingerprint.CrossFingerprint;
+using Plugin.Fingerprint.Abstractions;
+using System.Net;
+using System.Net.Sockets;
+
+
+namespace App4
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Page2 : ContentPage
+    {
+        public int digit;
+        public Page2()
+        {
+            InitializeComponent();
+        }
+
+        async void Button_Clicked(object sender, EventArgs e)
+        {
+            // The file must already exist in local storage and hold only an IPv4 address; a
+            // missing file or an unparsable address throws here or inside the task.
+            var readText = await FileSystem.Current.LocalStorage.GetFileAsync("ipconfig.txt");
+            var fileContent= await readText.ReadAllTextAsync();
+            var content = fileContent;
+            
+            // The socket work runs on a background task so the blocking connect and send never
+            // hold the UI thread; the task is not awaited, so the tap handler returns before the
+            // command is sent.
+            Task.Run(() =>
+            {
+                var Client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                IPEndPoint EP = new IPEndPoint(IPAddress.Parse(content), 63890);
+                // Any connection or send failure is swallowed, so the user gets no feedback when
+                // the computer is unreachable.
+                try
+                {
+                    Client.Connect(EP);
+                    byte[] buffer = new byte[500];
+                    string text = "turnon";
+                    // This replaces the 500-byte array, so only the encoded command bytes are
+                    // sent.
+                    buffer = System.Text.Encoding.Default.GetBytes(text);
+                    Client.Send(buffer);
+                }
+                catch
+                {
+
+                }
+                Client.Close();
+
+            });
+        }
+        void databtn_Clicked(object sender, EventArgs e)
+        {
+            DisplayAlert("Alert", "databtn funciona", "OK");
+        }
+
+        async void btndatos_Clicked(object sender, EventArgs e)
+        {
+           
+                await Navigation.PushAsync(new Datospc());
+           
+        }
+
+        void tooolbtn_Clicked(object sender, EventArgs e)
+        {
+            
+                Navigation.PushAsync(new tools());
+           
+        }
+    }
+}
