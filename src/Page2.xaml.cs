@@ -1,54 +1,78 @@
 using System;
-using PCLStorage;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Omega;
+using PCLStorage;
+using Fingerprint = Plugin.Fingerprint.CrossFingerprint;
+using Plugin.Fingerprint.Abstractions;
+using System.Net;
+using System.Net.Sockets;
+
 
 namespace App4
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MainPage : ContentPage
+    public partial class Page2 : ContentPage
     {
-        /// <summary>
-        /// Setup page: a stored address file means setup already ran, so the page skips ahead;
-        /// otherwise it waits for the user to confirm an address.
-        /// </summary>
-        public MainPage()
+        public int digit;
+        public Page2()
         {
             InitializeComponent();
-            checkfile();
         }
 
-        /// <summary>
-        /// Async void, so the constructor starts the check without awaiting it; the page may be
-        /// visible briefly before navigation.
-        /// </summary>
-        public async void checkfile()
+        async void Button_Clicked(object sender, EventArgs e)
         {
-            var file = await FileSystem.Current.LocalStorage.CheckExistsAsync("ipconfig.txt");
-            if (file == ExistenceCheckResult.FileExists)
+            // The file must already exist in local storage and hold only an IPv4 address; a
+            // missing file or an unparsable address throws here or inside the task.
+            var readText = await FileSystem.Current.LocalStorage.GetFileAsync("ipconfig.txt");
+            var fileContent= await readText.ReadAllTextAsync();
+            var content = fileContent;
+            
+            // The socket work runs on a background task so the blocking connect and send never
+            // hold the UI thread; the task is not awaited, so the tap handler returns before the
+            // command is sent.
+            Task.Run(() =>
             {
-                await Navigation.PushAsync(new Page2());
-            }
+                var Client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                IPEndPoint EP = new IPEndPoint(IPAddress.Parse(content), 63890);
+                // Any connection or send failure is swallowed, so the user gets no feedback when
+                // the computer is unreachable.
+                try
+                {
+                    Client.Connect(EP);
+                    byte[] buffer = new byte[500];
+                    string text = "turnon";
+                    // This replaces the 500-byte array, so only the encoded command bytes are
+                    // sent.
+                    buffer = System.Text.Encoding.Default.GetBytes(text);
+                    Client.Send(buffer);
+                }
+                catch
+                {
+
+                }
+                Client.Close();
+
+            });
+        }
+        void databtn_Clicked(object sender, EventArgs e)
+        {
+            DisplayAlert("Alert", "databtn funciona", "OK");
         }
 
-        public async void writefile()
+        async void btndatos_Clicked(object sender, EventArgs e)
         {
-
-            IFolder rootFolder = FileSystem.Current.LocalStorage;
-            // ReplaceExisting means confirming again overwrites the saved address.
-            IFile file = await rootFolder.CreateFileAsync("ipconfig.txt", CreationCollisionOption.ReplaceExisting);
-            await file.WriteAllTextAsync(pss.Text);
-            IFile readfile = await rootFolder.GetFileAsync("ipconfig.txt");
-            string contents = await readfile.ReadAllTextAsync();
-
-            await Navigation.PushAsync(new Page2());
+           
+                await Navigation.PushAsync(new Datospc());
+           
         }
-        /// <summary>
-        /// Each click writes the file again and pushes another Page2.
-        /// </summary>
-        public void Button_Clicked(object sender, EventArgs e)
+
+        void tooolbtn_Clicked(object sender, EventArgs e)
         {
-            writefile();
+            
+                Navigation.PushAsync(new tools());
+           
         }
     }
 }
