@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Omega;
 using PCLStorage;
 using Fingerprint = Plugin.Fingerprint.CrossFingerprint;
 using Plugin.Fingerprint.Abstractions;
