@@ -1,8 +1,14 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using App4;
 using PhoneHost;
+using Xamarin.Forms;
 using Xunit;
 
 // The app's remote-control jobs all use port 63890, and the phone platform is one per process.
@@ -69,6 +75,113 @@ namespace App4.Tests
             Assert.IsType<tools>(phone.Top);
             phone.Do("tap home");
             Assert.IsType<Page2>(phone.Top);
+        }
+    
+        [Fact]
+        public void TurnOffSendsTurnon()
+        {
+            using var pc = new FakePc("");
+            var phone = SetUp("127.0.0.1");
+
+            phone.Do("tap Turn Off");
+
+            Assert.Equal("turnon", pc.Next());
+        }
+
+        [Fact]
+        public void PcInfoShowsTheReplyToGetdataAndAlertsWhenThePcIsUnreachable()
+        {
+            var phone = SetUp("127.0.0.1");
+            phone.Do("tap btndatos");
+            Assert.Contains("alert: Error: Server not connected", shown);
+
+            phone.Do("tap home");
+            using var pc = new FakePc("pc\nLinux\n2 processors");
+            phone.Do("tap btndatos");
+
+            Assert.Equal("getdata", pc.Next());
+            Assert.Equal("pc\nLinux\n2 processors", phone.Top.FindByName<Label>("connectedto").Text);
+        }
+
+        [Fact]
+        public void SaveIpReplacesTheSavedAddress()
+        {
+            var phone = SetUp("127.0.0.1");
+            phone.Do("tap btndatos");
+
+            phone.Do("type newip 127.0.0.2");
+            phone.Do("tap newipbtn");
+
+            Assert.Equal("127.0.0.2", SavedAddress);
+            Assert.Contains("alert: IP Changed: New IP = 127.0.0.2", shown);
+        }
+
+        [Fact]
+        public void CleanAlertsTheSpaceThePcFreed()
+        {
+            using var pc = new FakePc("4");
+            var phone = SetUp("127.0.0.1");
+            phone.Do("tap toolbtn");
+
+            phone.Do("tap btnclean");
+
+            Assert.Equal("clean", pc.Next());
+            Assert.Contains("alert: Info: Space Cleaned: 4 MB", shown);
+        }
+
+        [Theory]
+        [InlineData("searchswitch", "enablesafesearch", "disablesafesearch")]
+        [InlineData("blockpc", "block", "unblock")]
+        [InlineData("adbutton", "adb", "un")]
+        public void ToolsSwitchesSendTheirCommandOnThenOff(string toggle, string on, string off)
+        {
+            using var pc = new FakePc("");
+            var phone = SetUp("127.0.0.1");
+            phone.Do("tap toolbtn");
+
+            phone.Do("toggle " + toggle);
+            phone.Do("toggle " + toggle);
+
+            Assert.Equal(new[] { on, off }, new[] { pc.Next(), pc.Next() });
+        }
+
+        [Fact]
+        public void ToolsAlertWhenThePcIsUnreachable()
+        {
+            var phone = SetUp("127.0.0.1");
+            phone.Do("tap toolbtn");
+
+            phone.Do("toggle searchswitch");
+
+            Assert.Contains("alert: Error: Error on server connection", shown);
+        }
+
+        /// <summary>
+        /// The PC's side: records each command that arrives and answers with the reply given.
+        /// </summary>
+        sealed class FakePc : IDisposable
+        {
+            readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 63890);
+            readonly BlockingCollection<string> received = new BlockingCollection<string>();
+
+            public FakePc(string reply)
+            {
+                listener.Start();
+                Task.Run(async () =>
+                {
+                    while (true)
+                    {
+                        using Socket client = await listener.AcceptSocketAsync();
+                        byte[] buffer = new byte[500];
+                        received.Add(Encoding.UTF8.GetString(buffer, 0, client.Receive(buffer)));
+                        client.Send(Encoding.UTF8.GetBytes(reply));
+                    }
+                });
+            }
+
+            public string Next() => received.TryTake(out string command, 5000) ? command : null;
+
+            public void Dispose() => listener.Stop();
         }
     }
 }
