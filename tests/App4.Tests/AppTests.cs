@@ -36,10 +36,10 @@ namespace App4.Tests
 
         string SavedAddress => File.ReadAllText(Path.Combine(storage, "App4", "ipconfig.txt"));
 
-        Phone SetUp(string address)
+        Phone SetUp()
         {
             var phone = new Phone(shown.Add);
-            phone.Do("type pss " + address);
+            phone.Do("type pss 127.0.0.1");
             phone.Do("tap Finish Configuration");
             return phone;
         }
@@ -61,7 +61,7 @@ namespace App4.Tests
         [Fact]
         public void BottomBarMovesBetweenTheScreens()
         {
-            var phone = SetUp("127.0.0.1");
+            var phone = SetUp();
 
             phone.Do("tap toolbtn");
             Assert.IsType<tools>(phone.Top);
@@ -81,7 +81,7 @@ namespace App4.Tests
         public void TurnOffSendsTurnon()
         {
             using var pc = new FakePc("");
-            var phone = SetUp("127.0.0.1");
+            var phone = SetUp();
 
             phone.Do("tap Turn Off");
 
@@ -91,7 +91,7 @@ namespace App4.Tests
         [Fact]
         public void PcInfoShowsTheReplyToGetdataAndAlertsWhenThePcIsUnreachable()
         {
-            var phone = SetUp("127.0.0.1");
+            var phone = SetUp();
             phone.Do("tap btndatos");
             Assert.Contains("alert: Error: Server not connected", shown);
 
@@ -106,7 +106,7 @@ namespace App4.Tests
         [Fact]
         public void SaveIpReplacesTheSavedAddress()
         {
-            var phone = SetUp("127.0.0.1");
+            var phone = SetUp();
             phone.Do("tap btndatos");
 
             phone.Do("type newip 127.0.0.2");
@@ -120,7 +120,7 @@ namespace App4.Tests
         public void CleanAlertsTheSpaceThePcFreed()
         {
             using var pc = new FakePc("4");
-            var phone = SetUp("127.0.0.1");
+            var phone = SetUp();
             phone.Do("tap toolbtn");
 
             phone.Do("tap btnclean");
@@ -136,7 +136,7 @@ namespace App4.Tests
         public void ToolsSwitchesSendTheirCommandOnThenOff(string toggle, string on, string off)
         {
             using var pc = new FakePc("");
-            var phone = SetUp("127.0.0.1");
+            var phone = SetUp();
             phone.Do("tap toolbtn");
 
             phone.Do("toggle " + toggle);
@@ -148,7 +148,7 @@ namespace App4.Tests
         [Fact]
         public void ToolsAlertWhenThePcIsUnreachable()
         {
-            var phone = SetUp("127.0.0.1");
+            var phone = SetUp();
             phone.Do("tap toolbtn");
 
             phone.Do("toggle searchswitch");
