@@ -47,13 +47,9 @@ namespace App4.Tests
         [Fact]
         public void FirstRunSetupSavesTheAddressAndLaterStartsGoStraightToPage2()
         {
-            var phone = new Phone(shown.Add);
-            Assert.IsType<MainPage>(phone.Top);
+            Assert.IsType<MainPage>(new Phone(shown.Add).Top);
 
-            phone.Do("type pss 127.0.0.1");
-            phone.Do("tap Finish Configuration");
-
-            Assert.IsType<Page2>(phone.Top);
+            Assert.IsType<Page2>(SetUp().Top);
             Assert.Equal("127.0.0.1", SavedAddress);
             Assert.IsType<Page2>(new Phone(shown.Add).Top);
         }
@@ -76,7 +72,7 @@ namespace App4.Tests
             phone.Do("tap home");
             Assert.IsType<Page2>(phone.Top);
         }
-    
+
         [Fact]
         public void TurnOffSendsTurnon()
         {
