@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using App4;
 using PhoneHost;
@@ -20,6 +21,13 @@ namespace App4.Tests
     {
         readonly string storage = Path.Combine(Path.GetTempPath(), "app4-tests-" + Guid.NewGuid());
         readonly List<string> shown = new List<string>();
+
+        static AppTests()
+        {
+            // The test thread blocks while the phone runs, and on two cores the test runner's own
+            // threads can leave the pool none for the storage's work within the phone's half second.
+            ThreadPool.SetMinThreads(8, 8);
+        }
 
         public AppTests()
         {
