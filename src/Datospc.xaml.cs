@@ -41,13 +41,13 @@ namespace App4
             IFile ipconfigfile = await FileSystem.Current.LocalStorage.GetFileAsync("ipconfig.txt");
             string ipconfigtext = await ipconfigfile.ReadAllTextAsync();
             Socket servidor = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            // The stored file must hold only an IPv4 address; surrounding whitespace or a hostname
-            // makes Parse throw.
-            IPEndPoint ser = new IPEndPoint(IPAddress.Parse(ipconfigtext), 63890);
 
             try
             {
-                servidor.Connect(ser);
+                // The stored file must hold only an IPv4 address; surrounding whitespace or a hostname
+                // makes Parse throw.
+                IPEndPoint ser = new IPEndPoint(IPAddress.Parse(ipconfigtext), 63890);
+                await Task.Run(() => servidor.Connect(ser));
                 byte[] msg = new byte[500];
                 // This replaces the 500-byte array, so only the encoded bytes are sent.
                 msg = System.Text.Encoding.Default.GetBytes(data);
@@ -60,9 +60,15 @@ namespace App4
 
             // Runs even when connect or send failed above, so that failure surfaces here as an
             // exception and reaches the catch in GetInfoPC.
-            int recibidos = servidor.Receive(datosrecibidos);
-            datosfull = Encoding.Default.GetString(datosrecibidos, 0, recibidos);
-            servidor.Close();
+            try
+            {
+                int recibidos = await Task.Run(() => servidor.Receive(datosrecibidos));
+                datosfull = Encoding.Default.GetString(datosrecibidos, 0, recibidos);
+            }
+            finally
+            {
+                servidor.Close();
+            }
         }
 
         async void home_Clicked(object sender, EventArgs e)

@@ -22,8 +22,7 @@ namespace App4
 
         async void Button_Clicked(object sender, EventArgs e)
         {
-            // The file must already exist in local storage and hold only an IPv4 address; a
-            // missing file or an unparsable address throws here or inside the task.
+            // The file must already exist in local storage; a missing file throws here.
             var readText = await FileSystem.Current.LocalStorage.GetFileAsync("ipconfig.txt");
             var fileContent= await readText.ReadAllTextAsync();
             var content = fileContent;
@@ -34,11 +33,10 @@ namespace App4
             Task.Run(() =>
             {
                 var Client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                IPEndPoint EP = new IPEndPoint(IPAddress.Parse(content), 63890);
-                // Any connection or send failure is swallowed, so the user gets no feedback when
-                // the computer is unreachable.
+                // An unparsable address, or a connection or send failure, is shown on the main thread.
                 try
                 {
+                    IPEndPoint EP = new IPEndPoint(IPAddress.Parse(content), 63890);
                     Client.Connect(EP);
                     byte[] buffer = new byte[500];
                     string text = "turnon";
@@ -49,7 +47,7 @@ namespace App4
                 }
                 catch
                 {
-
+                    Device.BeginInvokeOnMainThread(() => DisplayAlert("Error", "Error on server connection", "OK"));
                 }
                 Client.Close();
 

@@ -27,12 +27,12 @@ namespace App4
             var file = await folder.GetFileAsync("ipconfig.txt");
             string dl = await file.ReadAllTextAsync();
             var server = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPAddress ipServer = IPAddress.Parse(dl);
-            var serverEndPoint = new IPEndPoint(ipServer, 63890);
             
 
             try
             {
+                IPAddress ipServer = IPAddress.Parse(dl);
+                var serverEndPoint = new IPEndPoint(ipServer, 63890);
                 server.Connect(serverEndPoint);
                 byte[] dataBytes = new byte[500];
                 dataBytes = Encoding.Default.GetBytes(data);
@@ -51,21 +51,22 @@ namespace App4
             var file = await folder.GetFileAsync("ipconfig.txt");
             string dl = await file.ReadAllTextAsync();
             var server = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            IPAddress ipServer = IPAddress.Parse(dl);
-            var serverEndPoint = new IPEndPoint(ipServer, 63890);
 
             try
             {
-                server.Connect(serverEndPoint);
+                IPAddress ipServer = IPAddress.Parse(dl);
+                var serverEndPoint = new IPEndPoint(ipServer, 63890);
+                await Task.Run(() => server.Connect(serverEndPoint));
                 byte[] dataBytes = new byte[500];
                 dataBytes = Encoding.Default.GetBytes(data);
                 server.Send(dataBytes);
-                int received = server.Receive(datosrecibidos);
+                int received = await Task.Run(() => server.Receive(datosrecibidos));
                 datosfull = Encoding.Default.GetString(datosrecibidos, 0, received);
             }
             catch
             {
                 DisplayAlert("Error", "Error on server connection", "OK");
+                datosfull = null;
             }
 
             server.Close();
@@ -74,7 +75,10 @@ namespace App4
         private async void btnclean_Clicked(object sender, EventArgs e)
         {
             await con("clean");
-            await DisplayAlert("Info", "Space Cleaned: " + datosfull + " MB", "OK");
+            if (datosfull != null)
+            {
+                await DisplayAlert("Info", "Space Cleaned: " + datosfull + " MB", "OK");
+            }
         }
 
         private async void searchswitch_Toggled(object sender, ToggledEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -100,8 +101,12 @@ namespace App4.Tests
             Assert.Contains("alert: Error: Server not connected", shown);
 
             phone.Do("tap home");
-            using var pc = new FakePc("pc\nLinux\n2 processors");
+            using var pc = new FakePc("pc\nLinux\n2 processors", 2000);
+            var tap = Stopwatch.StartNew();
             phone.Do("tap btndatos");
+            Assert.True(tap.ElapsedMilliseconds < 1500, "the phone stood still while the PC was slow to answer");
+            Thread.Sleep(2000);
+            phone.Do("show");
 
             Assert.Equal("getdata", pc.Next());
             Assert.Equal("pc\nLinux\n2 processors", phone.Top.FindByName<Label>("connectedto").Text);
@@ -161,14 +166,14 @@ namespace App4.Tests
         }
 
         /// <summary>
-        /// The PC's side: records each command that arrives and answers with the reply given.
+        /// The PC's side: records each command that arrives and answers with the reply given, as late as asked.
         /// </summary>
         sealed class FakePc : IDisposable
         {
             readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 63890);
             readonly BlockingCollection<string> received = new BlockingCollection<string>();
 
-            public FakePc(string reply)
+            public FakePc(string reply, int replyAfterMilliseconds = 0)
             {
                 listener.Start();
                 Task.Run(async () =>
@@ -178,6 +183,7 @@ namespace App4.Tests
                         using Socket client = await listener.AcceptSocketAsync();
                         byte[] buffer = new byte[500];
                         received.Add(Encoding.UTF8.GetString(buffer, 0, client.Receive(buffer)));
+                        await Task.Delay(replyAfterMilliseconds);
                         client.Send(Encoding.UTF8.GetBytes(reply));
                     }
                 });
