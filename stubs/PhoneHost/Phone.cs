@@ -23,11 +23,11 @@ namespace PhoneHost
         static readonly MainThread mainThread = new MainThread();
 
         /// <summary>
-        /// How long the phone runs, after the start and after each command, what they started.
+        /// How long the phone waits, after the start and after each command, for what they started.
         /// </summary>
         static readonly TimeSpan Settling = TimeSpan.FromMilliseconds(500);
 
-        readonly NavigationPage navigation;
+        NavigationPage navigation;
 
         /// <summary>
         /// Starts the app; output gets each line the phone shows (alerts, and what show prints).
@@ -45,15 +45,16 @@ namespace PhoneHost
                 });
             }
             print = output;
-            SynchronizationContext.SetSynchronizationContext(mainThread);
-            navigation = (NavigationPage)new App().MainPage;
-            navigation.Pushed += (sender, e) => e.Page.IsPlatformEnabled = true;
-            navigation.IsPlatformEnabled = true;
-            foreach (Page page in navigation.Navigation.NavigationStack)
+            mainThread.Run(() =>
             {
-                page.IsPlatformEnabled = true;
-            }
-            mainThread.Run(Settling);
+                navigation = (NavigationPage)new App().MainPage;
+                navigation.Pushed += (sender, e) => e.Page.IsPlatformEnabled = true;
+                navigation.IsPlatformEnabled = true;
+                foreach (Page page in navigation.Navigation.NavigationStack)
+                {
+                    page.IsPlatformEnabled = true;
+                }
+            }, Settling);
         }
 
         public Page Top => navigation.CurrentPage;
@@ -61,7 +62,9 @@ namespace PhoneHost
         /// <summary>
         /// show | type NAME TEXT | tap NAME-OR-TEXT | toggle NAME, on the page on top.
         /// </summary>
-        public void Do(string command)
+        public void Do(string command) => mainThread.Run(() => Act(command), Settling);
+
+        void Act(string command)
         {
             string[] words = command.Trim().Split(new[] { ' ' }, 2);
             string rest = words.Length > 1 ? words[1] : "";
@@ -94,7 +97,6 @@ namespace PhoneHost
                 default:
                     throw new ArgumentException("commands: show, type NAME TEXT, tap NAME-OR-TEXT, toggle NAME");
             }
-            mainThread.Run(Settling);
         }
 
         T Find<T>(string name) where T : Element
@@ -130,21 +132,51 @@ namespace PhoneHost
         }
 
         /// <summary>
-        /// The phone's main thread: what is posted to it (the pages' awaits coming back) runs in turn.
+        /// The phone's main thread, a thread of its own as on a phone: what is posted to it (the
+        /// pages' awaits coming back) runs in turn.
         /// </summary>
         class MainThread : SynchronizationContext
         {
             readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+            readonly Thread thread;
+
+            public MainThread()
+            {
+                thread = new Thread(() =>
+                {
+                    SetSynchronizationContext(this);
+                    foreach (Action next in work.GetConsumingEnumerable())
+                    {
+                        next();
+                    }
+                }) { IsBackground = true };
+                thread.Start();
+            }
+
+            public bool IsCurrent => Thread.CurrentThread == thread;
 
             public override void Post(SendOrPostCallback callback, object state) => work.Add(() => callback(state));
 
-            public void Run(TimeSpan time)
+            /// <summary>
+            /// Runs action on the main thread, passing on what it throws, then waits the time given.
+            /// </summary>
+            public void Run(Action action, TimeSpan time)
             {
-                DateTime end = DateTime.UtcNow + time;
-                while (work.TryTake(out Action next, TimeSpan.FromTicks(Math.Max(0, (end - DateTime.UtcNow).Ticks))))
+                var done = new TaskCompletionSource<bool>();
+                Post(state =>
                 {
-                    next();
-                }
+                    try
+                    {
+                        action();
+                        done.SetResult(true);
+                    }
+                    catch (Exception e)
+                    {
+                        done.SetException(e);
+                    }
+                }, null);
+                done.Task.GetAwaiter().GetResult();
+                Thread.Sleep(time);
             }
         }
 
@@ -158,7 +190,7 @@ namespace PhoneHost
         /// </summary>
         class Platform : IPlatformServices
         {
-            public bool IsInvokeRequired => SynchronizationContext.Current != mainThread;
+            public bool IsInvokeRequired => !mainThread.IsCurrent;
             public OSAppTheme RequestedTheme => OSAppTheme.Light;
             public string RuntimePlatform => Device.Android;
 

@@ -1,5 +1,5 @@
 // Starts the app in the phone-platform stand-in and acts on the commands read, one a line; after
-// the start and each command the phone runs half a second for what it started (a reply, a push).
+// the start and each command the phone waits half a second for what it started (a reply, a push).
 using System;
 using PhoneHost;
 

@@ -104,9 +104,9 @@ namespace App4.Tests
             using var pc = new FakePc("pc\nLinux\n2 processors", 2000);
             var tap = Stopwatch.StartNew();
             phone.Do("tap btndatos");
-            Assert.True(tap.ElapsedMilliseconds < 1500, "the phone stood still while the PC was slow to answer");
-            Thread.Sleep(2000);
             phone.Do("show");
+            Assert.True(tap.ElapsedMilliseconds < 1800, "the phone stood still while the PC was slow to answer");
+            Thread.Sleep(1500);
 
             Assert.Equal("getdata", pc.Next());
             Assert.Equal("pc\nLinux\n2 processors", phone.Top.FindByName<Label>("connectedto").Text);
