@@ -48,9 +48,7 @@ namespace App4
                 // makes Parse throw.
                 IPEndPoint ser = new IPEndPoint(IPAddress.Parse(ipconfigtext), 63890);
                 await Task.Run(() => servidor.Connect(ser));
-                byte[] msg = new byte[500];
-                // This replaces the 500-byte array, so only the encoded bytes are sent.
-                msg = System.Text.Encoding.Default.GetBytes(data);
+                byte[] msg = Encoding.Default.GetBytes(data);
                 servidor.Send(msg);
             }
             catch

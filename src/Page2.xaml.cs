@@ -25,7 +25,6 @@ namespace App4
             // The file must already exist in local storage; a missing file throws here.
             var readText = await FileSystem.Current.LocalStorage.GetFileAsync("ipconfig.txt");
             var fileContent= await readText.ReadAllTextAsync();
-            var content = fileContent;
             
             // The socket work runs on a background task so the blocking connect and send never
             // hold the UI thread; the task is not awaited, so the tap handler returns before the
@@ -36,13 +35,10 @@ namespace App4
                 // An unparsable address, or a connection or send failure, is shown on the main thread.
                 try
                 {
-                    IPEndPoint EP = new IPEndPoint(IPAddress.Parse(content), 63890);
+                    IPEndPoint EP = new IPEndPoint(IPAddress.Parse(fileContent), 63890);
                     Client.Connect(EP);
-                    byte[] buffer = new byte[500];
                     string text = "turnon";
-                    // This replaces the 500-byte array, so only the encoded command bytes are
-                    // sent.
-                    buffer = System.Text.Encoding.Default.GetBytes(text);
+                    byte[] buffer = System.Text.Encoding.Default.GetBytes(text);
                     Client.Send(buffer);
                 }
                 catch

@@ -34,8 +34,7 @@ namespace App4
                 IPAddress ipServer = IPAddress.Parse(dl);
                 var serverEndPoint = new IPEndPoint(ipServer, 63890);
                 server.Connect(serverEndPoint);
-                byte[] dataBytes = new byte[500];
-                dataBytes = Encoding.Default.GetBytes(data);
+                byte[] dataBytes = Encoding.Default.GetBytes(data);
                 server.Send(dataBytes);
             }
             catch
@@ -57,8 +56,7 @@ namespace App4
                 IPAddress ipServer = IPAddress.Parse(dl);
                 var serverEndPoint = new IPEndPoint(ipServer, 63890);
                 await Task.Run(() => server.Connect(serverEndPoint));
-                byte[] dataBytes = new byte[500];
-                dataBytes = Encoding.Default.GetBytes(data);
+                byte[] dataBytes = Encoding.Default.GetBytes(data);
                 server.Send(dataBytes);
                 int received = await Task.Run(() => server.Receive(datosrecibidos));
                 datosfull = Encoding.Default.GetString(datosrecibidos, 0, received);
@@ -109,7 +107,7 @@ namespace App4
                 {
                     DisplayAlert("Warning!", "Biometrics not available", "OK");
                 }
-                var auth = await Plugin.Fingerprint.CrossFingerprint.Current.AuthenticateAsync(new AuthenticationRequestConfiguration("Hey!", "Use your fingerprint to block your pc please!"));
+                var auth = await CrossFingerprint.Current.AuthenticateAsync(new AuthenticationRequestConfiguration("Hey!", "Use your fingerprint to block your pc please!"));
                 if (auth.Authenticated)
                 {
                     
@@ -124,7 +122,7 @@ namespace App4
                 {
                     DisplayAlert("Warning!", "Biometrics not available", "OK");
                 }
-                var auth = await Plugin.Fingerprint.CrossFingerprint.Current.AuthenticateAsync(new AuthenticationRequestConfiguration("Hey!", "Use your fingerprint to unblock your pc please!"));
+                var auth = await CrossFingerprint.Current.AuthenticateAsync(new AuthenticationRequestConfiguration("Hey!", "Use your fingerprint to unblock your pc please!"));
                 if (auth.Authenticated)
                 {
                    
