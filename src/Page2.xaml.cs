@@ -23,8 +23,8 @@ namespace App4
         async void Button_Clicked(object sender, EventArgs e)
         {
             // The file must already exist in local storage; a missing file throws here.
-            var readText = await FileSystem.Current.LocalStorage.GetFileAsync("ipconfig.txt");
-            var fileContent= await readText.ReadAllTextAsync();
+            var file = await FileSystem.Current.LocalStorage.GetFileAsync("ipconfig.txt");
+            var fileContent= await file.ReadAllTextAsync();
             
             // The socket work runs on a background task so the blocking connect and send never
             // hold the UI thread; the task is not awaited, so the tap handler returns before the

@@ -25,13 +25,13 @@ namespace App4
         {
             var folder = FileSystem.Current.LocalStorage;
             var file = await folder.GetFileAsync("ipconfig.txt");
-            string dl = await file.ReadAllTextAsync();
+            string ipconfigtext = await file.ReadAllTextAsync();
             var server = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             
 
             try
             {
-                IPAddress ipServer = IPAddress.Parse(dl);
+                IPAddress ipServer = IPAddress.Parse(ipconfigtext);
                 var serverEndPoint = new IPEndPoint(ipServer, 63890);
                 server.Connect(serverEndPoint);
                 byte[] dataBytes = Encoding.Default.GetBytes(data);
@@ -48,12 +48,12 @@ namespace App4
             byte[] datosrecibidos = new byte[5000];
             var folder = FileSystem.Current.LocalStorage;
             var file = await folder.GetFileAsync("ipconfig.txt");
-            string dl = await file.ReadAllTextAsync();
+            string ipconfigtext = await file.ReadAllTextAsync();
             var server = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
             try
             {
-                IPAddress ipServer = IPAddress.Parse(dl);
+                IPAddress ipServer = IPAddress.Parse(ipconfigtext);
                 var serverEndPoint = new IPEndPoint(ipServer, 63890);
                 await Task.Run(() => server.Connect(serverEndPoint));
                 byte[] dataBytes = Encoding.Default.GetBytes(data);
